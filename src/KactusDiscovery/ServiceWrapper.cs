@@ -1,4 +1,4 @@
-// KactusDiscovery: opens the WCF channel of a contract to the Kactus application server at net.tcp://server/service.
+// KactusDiscovery: opens the WCF channel of a contract to the Kactus application server at net.tcp://server/service, with transport security (Windows credentials).
 namespace KactusDiscovery
 {
     using System.ServiceModel;
@@ -7,7 +7,7 @@ namespace KactusDiscovery
     {
         public ServiceWrapper(string server, string service)
         {
-            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + server + "/" + service));
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress("net.tcp://" + server + "/" + service));
             Channel = factory.CreateChannel();
         }
 

@@ -26,7 +26,7 @@ namespace KRlMotreWCF
                 Ejecutar("create table if not exists SALIDAS (CODIGO text, USUARIO text, FECHA datetime); create table if not exists PROGRAMAS (CODIGO text primary key, RUTA text); create table if not exists RMT (ITEM text, USUARIO text, FECHA datetime)");
             }
             var host = new ServiceHost(typeof(ServicioKRlMotre));
-            host.AddServiceEndpoint(typeof(IKRlMotreWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://" + servidor + "/" + servicio);
+            host.AddServiceEndpoint(typeof(IKRlMotreWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://" + servidor + "/" + servicio);
             host.Open();
             return host;
         }
