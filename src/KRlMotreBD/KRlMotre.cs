@@ -56,9 +56,9 @@ namespace KRlMotreBD
                 }
                 return resultado;
             }
-            catch (FaultException text)
+            catch (FaultException ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
             catch (CommunicationException)
             {
@@ -80,9 +80,9 @@ namespace KRlMotreBD
                 }
                 return resultado;
             }
-            catch (Exception text)
+            catch (Exception ex)
             {
-                throw new COMException(text.GetType().FullName + text.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -112,9 +112,9 @@ namespace KRlMotreBD
                 Params = "";
                 return resultado;
             }
-            catch (FaultException text)
+            catch (FaultException ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
             catch (CommunicationException)
             {
@@ -130,9 +130,9 @@ namespace KRlMotreBD
                 Params = "";
                 return resultado;
             }
-            catch (Exception text)
+            catch (Exception ex)
             {
-                throw new COMException(text.GetType().FullName + text.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -153,22 +153,22 @@ namespace KRlMotreBD
             {
                 return com.AS_DataRequest(ProviderName, DataIN);
             }
-            catch (FaultException text)
+            catch (FaultException ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
             catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, DataIN);
             }
-            catch (TimeoutException text)
+            catch (TimeoutException ex)
             {
-                throw new COMException(text.GetType().FullName + this.Message);
+                throw new COMException(ex.GetType().FullName + this.Message);
             }
-            catch (Exception text)
+            catch (Exception ex)
             {
-                throw new COMException(text.GetType().FullName + text.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -178,22 +178,22 @@ namespace KRlMotreBD
             {
                 return com.AS_GetProviderNames();
             }
-            catch (FaultException text)
+            catch (FaultException ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
             catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
             }
-            catch (TimeoutException text)
+            catch (TimeoutException ex)
             {
-                throw new COMException(text.GetType().FullName + this.Message);
+                throw new COMException(ex.GetType().FullName + this.Message);
             }
-            catch (Exception text)
+            catch (Exception ex)
             {
-                throw new COMException(text.GetType().FullName + text.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -203,22 +203,22 @@ namespace KRlMotreBD
             {
                 return com.AS_GetParams(ProviderName, ref OwnerData);
             }
-            catch (FaultException text)
+            catch (FaultException ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
             catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
             }
-            catch (TimeoutException text)
+            catch (TimeoutException ex)
             {
-                throw new COMException(text.GetType().FullName + this.Message);
+                throw new COMException(ex.GetType().FullName + this.Message);
             }
-            catch (Exception text)
+            catch (Exception ex)
             {
-                throw new COMException(text.GetType().FullName + text.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -228,22 +228,22 @@ namespace KRlMotreBD
             {
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
-            catch (FaultException text)
+            catch (FaultException ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
             catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
-            catch (TimeoutException text)
+            catch (TimeoutException ex)
             {
-                throw new COMException(text.GetType().FullName + this.Message);
+                throw new COMException(ex.GetType().FullName + this.Message);
             }
-            catch (Exception text)
+            catch (Exception ex)
             {
-                throw new COMException(text.GetType().FullName + text.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -253,21 +253,21 @@ namespace KRlMotreBD
             {
                 this.com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
-            catch (FaultException text)
+            catch (FaultException ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
-            catch (CommunicationException text)
+            catch (CommunicationException ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
-            catch (TimeoutException text)
+            catch (TimeoutException ex)
             {
-                throw new COMException(text.GetType().FullName + this.Message);
+                throw new COMException(ex.GetType().FullName + this.Message);
             }
-            catch (Exception text)
+            catch (Exception ex)
             {
-                throw new COMException(text.GetType().FullName + text.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
         #endregion
@@ -286,25 +286,25 @@ namespace KRlMotreBD
                 p_data_out = l_data_out;
                 return i_result;
             }
-            catch (FaultException text)
+            catch (FaultException ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
-            catch (CommunicationException text)
+            catch (CommunicationException ex)
             {
                 p_data_out = 0;
-                p_txtError = text.Message;
+                p_txtError = ex.Message;
                 return 0;
             }
-            catch (TimeoutException text)
+            catch (TimeoutException ex)
             {
                 p_data_out = 0;
-                p_txtError = text.Message;
+                p_txtError = ex.Message;
                 return 0;
             }
-            catch (Exception text)
+            catch (Exception ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
         }
 
@@ -330,21 +330,21 @@ namespace KRlMotreBD
                 pDataOUT = DataOut;
                 return i_result;
             }
-            catch (FaultException text)
+            catch (FaultException ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
-            catch (CommunicationException text)
+            catch (CommunicationException ex)
             {
-                throw new COMException(text.GetType().FullName + this.Message);
+                throw new COMException(ex.GetType().FullName + this.Message);
             }
-            catch (TimeoutException text)
+            catch (TimeoutException ex)
             {
-                throw new COMException(text.GetType().FullName + this.Message);
+                throw new COMException(ex.GetType().FullName + this.Message);
             }
-            catch (Exception text)
+            catch (Exception ex)
             {
-                throw new COMException(text.GetType().FullName + text.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -354,21 +354,21 @@ namespace KRlMotreBD
             {
                 return this.com.BuscarFechaServidor();
             }
-            catch (FaultException text)
+            catch (FaultException ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
-            catch (CommunicationException text)
+            catch (CommunicationException ex)
             {
-                throw new COMException(text.GetType().FullName + "  " + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
-            catch (TimeoutException text)
+            catch (TimeoutException ex)
             {
-                throw new COMException(text.GetType().FullName + "  " + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
-            catch (Exception text)
+            catch (Exception ex)
             {
-                throw new COMException(text.GetType().FullName + "  " + text.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -378,21 +378,21 @@ namespace KRlMotreBD
             {
                 this.com.ActualizarSalidas(pStCodProg);
             }
-            catch (FaultException text)
+            catch (FaultException ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
-            catch (CommunicationException text)
+            catch (CommunicationException ex)
             {
-                throw new COMException(text.GetType().FullName + "  " + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
-            catch (TimeoutException text)
+            catch (TimeoutException ex)
             {
-                throw new COMException(text.GetType().FullName + "  " + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
-            catch (Exception text)
+            catch (Exception ex)
             {
-                throw new COMException(text.GetType().FullName + "  " + text.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -405,21 +405,21 @@ namespace KRlMotreBD
                 this.com.BuscarPathProgramaArreglo(l_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out l_pDataOUT);
                 pDataOUT = l_pDataOUT;
             }
-            catch (FaultException text)
+            catch (FaultException ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
-            catch (CommunicationException text)
+            catch (CommunicationException ex)
             {
-                throw new COMException(text.GetType().FullName + "  " + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
-            catch (TimeoutException text)
+            catch (TimeoutException ex)
             {
-                throw new COMException(text.GetType().FullName + "  " + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
-            catch (Exception text)
+            catch (Exception ex)
             {
-                throw new COMException(text.GetType().FullName + "  " + text.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -431,21 +431,21 @@ namespace KRlMotreBD
                 int i_result = this.com.GenerarRMT(l_pDataIN);
                 return i_result;
             }
-            catch (FaultException text)
+            catch (FaultException ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
-            catch (CommunicationException text)
+            catch (CommunicationException ex)
             {
-                throw new COMException(text.GetType().FullName + "  " + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
-            catch (TimeoutException text)
+            catch (TimeoutException ex)
             {
-                throw new COMException(text.GetType().FullName + "  " + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
-            catch (Exception text)
+            catch (Exception ex)
             {
-                throw new COMException(text.GetType().FullName + "  " + text.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -456,21 +456,21 @@ namespace KRlMotreBD
                 object[] l_pDataIN = (object[])pDataIN;
                 this.com.AsignaEmpresa(l_pDataIN);
             }
-            catch (FaultException text)
+            catch (FaultException ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
-            catch (CommunicationException text)
+            catch (CommunicationException ex)
             {
-                throw new COMException(text.GetType().FullName + "  " + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
-            catch (TimeoutException text)
+            catch (TimeoutException ex)
             {
-                throw new COMException(text.GetType().FullName + "  " + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
-            catch (Exception text)
+            catch (Exception ex)
             {
-                throw new COMException(text.GetType().FullName + "  " + text.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -487,9 +487,9 @@ namespace KRlMotreBD
                 pDataOUT = DataOut;
                 return i_result;
             }
-            catch (FaultException text)
+            catch (FaultException ex)
             {
-                throw new COMException(text.Message);
+                throw new COMException(ex.Message);
             }
             catch (CommunicationException)
             {
@@ -507,9 +507,9 @@ namespace KRlMotreBD
                 pDataOUT = DataOut;
                 return i_result;
             }
-            catch (Exception text)
+            catch (Exception ex)
             {
-                throw new COMException(text.GetType().FullName + "  " + text.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
         #endregion
