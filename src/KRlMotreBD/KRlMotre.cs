@@ -15,8 +15,8 @@ namespace KRlMotreBD
         object g_data_out;
         string g_Txterror;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_servicio;
 
         public KRlMotre()
         {
@@ -25,15 +25,15 @@ namespace KRlMotreBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_servicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = valueA;
+            g_servicio = valueB;
             var wrapper = new ServiceWrapper<ServiceReference.IKRlMotreWCF>(valueA, valueB);
             com = wrapper.Channel;
         }
