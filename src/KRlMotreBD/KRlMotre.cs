@@ -280,9 +280,8 @@ namespace KRlMotreBD
             try
             {
                 this.g_data_in = p_data_in;
-                object[] l_data_in = (object[])p_data_in;
                 object[] l_data_out;
-                i_result = this.com.ProgramLogin(l_data_in, out l_data_out, out p_txtError);
+                i_result = this.com.ProgramLogin((object[])p_data_in, out l_data_out, out p_txtError);
                 p_data_out = l_data_out;
                 return i_result;
             }
@@ -400,9 +399,8 @@ namespace KRlMotreBD
         {
             try
             {
-                object[] l_pArrPrograma = (object[])pArrPrograma;
                 object[] l_pDataOUT;
-                this.com.BuscarPathProgramaArreglo(l_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out l_pDataOUT);
+                this.com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out l_pDataOUT);
                 pDataOUT = l_pDataOUT;
             }
             catch (FaultException ex)
@@ -427,9 +425,7 @@ namespace KRlMotreBD
         {
             try
             {
-                object[] l_pDataIN = (object[])pDataIN;
-                int i_result = this.com.GenerarRMT(l_pDataIN);
-                return i_result;
+                return this.com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -453,8 +449,7 @@ namespace KRlMotreBD
         {
             try
             {
-                object[] l_pDataIN = (object[])pDataIN;
-                this.com.AsignaEmpresa(l_pDataIN);
+                this.com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
