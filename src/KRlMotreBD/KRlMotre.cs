@@ -95,7 +95,7 @@ namespace KRlMotreBD
                 Params = "";
 
             object[] DataIN;
-            if ((Params is object[]) && !(Params is DBNull))
+            if (Params is object[])
             {
                 DataIN = (object[])Params;
             }
